@@ -430,7 +430,7 @@ public class AppManager : MonoBehaviour
                     webRequest.ReceivedVerifyResponse(tranID);
                     GameData.Instance.SetAdsFree();
                     GameData.Instance.RemoveReceiptData(tranID);
-                    callbackAdsFreePurchaseCompleted();
+                    DebugCallbackAdsFreePurchaseCompleted();
 
                     string sCompleted = IsJP ? "購入できました" : "Your purchase has been completed.";
                     Debug.Log(sCompleted);
@@ -442,7 +442,7 @@ public class AppManager : MonoBehaviour
                     webRequest.ReceivedVerifyResponse(tranID);
                     GameData.Instance.AddHint(num);
                     GameData.Instance.RemoveReceiptData(tranID);
-                    callbackHintPurchaseCompleted();
+                    DebugCallbackHintPurchaseCompleted();
 
                     string sCompleted = IsJP ? "購入できました" : "Your purchase has been completed.";
                     Debug.Log(sCompleted);
@@ -454,7 +454,7 @@ public class AppManager : MonoBehaviour
                     webRequest.ReceivedVerifyResponse(tranID);
                     GameData.Instance.AddChrono(num);
                     GameData.Instance.RemoveReceiptData(tranID);
-                    callbackChronoPurchaseCompleted();
+                    DebugCallbackChronoPurchaseCompleted();
 
                     string sCompleted = IsJP ? "購入できました" : "Your purchase has been completed.";
                     Debug.Log(sCompleted);
