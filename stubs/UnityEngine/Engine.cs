@@ -45,6 +45,7 @@ namespace UnityEngine
 			toDestroy.Clear();
 			pendingScene = null;
 			Time.time = 0f;
+			Input.touchFrame = -1;
 			PlayerPrefs.Reload();
 		}
 

@@ -105,7 +105,7 @@ namespace UnityEngine
 	/// <summary>Touches come from the host: a touch is seen as a mouse press during the next frame.</summary>
 	public static class Input
 	{
-		static int touchFrame = -1;
+		internal static int touchFrame = -1;
 		public static Vector3 mousePosition { get; private set; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && touchFrame == Frame; }
 		public static void Touch(Vector2 position) { mousePosition = position; touchFrame = Frame + 1; }
