@@ -160,11 +160,10 @@ namespace UnityEngine
 		public Color color = Color.white;
 	}
 
+	/// <summary>There is no sound device here: a clip played is not heard.</summary>
 	public class AudioSource : Behaviour
 	{
-		public float volume = 1f;
-		public AudioClip lastPlayed { get; private set; }
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { if (enabled && 0f < volume * volumeScale) lastPlayed = clip; }
+		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
 	}
 
 	public class AnimationEvent

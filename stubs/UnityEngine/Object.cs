@@ -155,7 +155,6 @@ namespace UnityEngine
 			if (worldPositionStays) position = world;
 			if (was != gameObject.activeInHierarchy) Engine.ActiveChanged(gameObject, !was);
 		}
-		public Transform GetChild(int index) { return children[index]; }
 		public Transform Find(string childName) { return children.FirstOrDefault(t => t.name == childName); }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}
@@ -174,7 +173,6 @@ namespace UnityEngine
 	public class Behaviour : Component
 	{
 		public bool enabled = true;
-		public bool isActiveAndEnabled { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class YieldInstruction { }
@@ -222,11 +220,6 @@ namespace UnityEngine
 			coroutines.Add(co);
 			co.Step();
 			return co;
-		}
-		public void StopAllCoroutines()
-		{
-			foreach (Coroutine co in coroutines) co.done = true;
-			coroutines.Clear();
 		}
 	}
 }
