@@ -50,6 +50,7 @@ public class GameTests : GameTest
 		Assert.True(Active(Dialog + "Clear/NewLevel"));
 		Assert.Equal(0, PlayerPrefs.GetInt("KeyClearDifficulty"));
 		Assert.Equal(100, GameData.Instance.hashFoundItems.Count);
+		Assert.Contains(GameData.Instance.hashFoundItems, n => int.Parse(n.Substring(0, 4)) > 200);
 		Assert.Contains(name, PlayerPrefs.GetString("KeyFoundItems0"));
 		// Job 17: the share button of the clear dialog.
 		Tap(Dialog + "Buttons/Share");
