@@ -320,7 +320,7 @@ public class AppManager : MonoBehaviour
     void CallbackCreateUserID(string wwwtext)
     {
         // サーバーから返ってきたJSONを処理する
-        if (wwwtext == string.Empty)
+        if (wwwtext == string.Empty || JSONObject.Parse(wwwtext, false) == null)
         {
             return;
         }
@@ -402,7 +402,7 @@ public class AppManager : MonoBehaviour
         CloseVerifyingDialog();
 
         // サーバーから返ってきたJSONを処理する
-        if (wwwtext == string.Empty)
+        if (wwwtext == string.Empty || JSONObject.Parse(wwwtext, false) == null)
         {
             ShowCommonMessageDialog(IsJP ? "接続に失敗しました" : "Server Error", true);
             return;

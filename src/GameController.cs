@@ -250,7 +250,7 @@ public class GameController : MonoBehaviour {
 		}
 
 		if(GameData.Instance.NumOfHints() < AppManager.Instance.webConfig.hintRewardMin){
-			LeanTween.delayedCall(AppManager.Instance.webConfig.hintRewardInterval, () => {
+			idHintRewardAnime = LeanTween.delayedCall(AppManager.Instance.webConfig.hintRewardInterval, () => {
 				Debug.Log("Check hint reward rate");
 				if(AppManager.currentGamePhase == AppManager.GamePhase.Game &&
 					(UnityEngine.Random.Range(0, 100) < AppManager.Instance.webConfig.hintRewardRate)){
@@ -262,7 +262,7 @@ public class GameController : MonoBehaviour {
 				 }else{
 					 CheckHintReward();
 				 }
-			} );
+			} ).id;
 		}
 	}
 

@@ -315,10 +315,10 @@ public class ShopDialogController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// An empty response or a nonzero errcd shows a server error and closes the shop.
+	/// An empty or unreadable response or a nonzero errcd shows a server error and closes the shop.
 	/// </summary>
 	public void CallbackVerifyServerAlived(string wwwtext) {
-		if(wwwtext == string.Empty) {
+		if(wwwtext == string.Empty || JSONObject.Parse(wwwtext, false) == null) {
 			Debug.Log("wwwtext length zero");
 
 			am.ShowCommonMessageDialog(AppManager.IsJP ? "サーバーエラーが発生しています。" : "Server Error", false);

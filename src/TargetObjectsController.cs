@@ -45,8 +45,8 @@ public class TargetObjectsController : MonoBehaviour {
   void DecideTargetObjectButtons() {
     var targetRandomSelectors = GetComponentsInChildren<TargetObjectRandomSelector>();
     var answers = new int[targetRandomSelectors.Length];
-    GameData.ShuffleArray(answers);
     GetRandomAnswersEach(GameData.Instance.numberOfAnswers, answers);
+    GameData.ShuffleArray(answers);
     var counter = 0;
     foreach (var each in targetRandomSelectors) {
       Debug.Log(counter + ": answers:" + answers[counter]);

@@ -58,7 +58,7 @@ public class WebConfig : MonoBehaviour {
 		WWW www = new WWW(configURL);
 		yield return www;
 
-		if(www.error != null){
+		if(www.error != null || JSONObject.Parse(www.text, false) == null){
 			Debug.Log("ConnectConfigFile Error:" + www.error);
 			error = true;
 		}else{

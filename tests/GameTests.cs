@@ -173,6 +173,9 @@ public class GameTests : GameTest
 		Assert.Equal(0, GameData.Instance.NumOfChrono());
 		Assert.True(Timer().isOn);
 		Assert.InRange(TimeLeft(), 4.8f, 5f);
+		Debug.logger.logEnabled = true;
+		Wait(10f);
+		Assert.Single(output.ToString().Split('\n'), line => line.Trim() == "Check hint reward rate");
 	}
 
 	[Fact]
