@@ -74,7 +74,7 @@ public class CollectionDialog : MonoBehaviour {
 			}
 		}
 
-		float rate = (float)foundItems / (float)GameData.Instance.MaxTargets;
+		float rate = (float)foundItems / GameData.Instance.MaxTargets;
 		textFoundRate.text = (rate * 100f).ToString("F1") + "%";
 		textFoundItems.text = string.Format("{0}/{1}", foundItems, GameData.Instance.MaxTargets);
 	}
@@ -96,7 +96,7 @@ public class CollectionDialog : MonoBehaviour {
 			isTypeGridSet = true;
 		}
 
-		float rate = (float)foundItemTypes / (float)letters.Length;
+		float rate = (float)foundItemTypes / letters.Length;
 		textFoundRate.text = (rate * 100f).ToString("F1") + "%";
 		textFoundItems.text = string.Format("{0}/{1}", foundItemTypes, letters.Length);
 	}

@@ -59,11 +59,10 @@ public class PauseOverClearDialog : MonoBehaviour
 
 	public void DrawExtraTimeText()
 	{
-		int num = GameData.Instance.NumOfChrono();
 		// Extra time is half the time limit, truncated to whole seconds: a 45 s limit gives 22.
-		int num2 = (int)((float)GameData.Instance.limitTimeSec * 0.5f);
-		textExtraTimeCaption.text = ((!AppManager.IsJP) ? string.Format("Extra {0}sec.", num2) : string.Format("{0}秒 延長！", num2));
-		textNumOfChronos.text = num.ToString();
+		int extraSec = (int)(GameData.Instance.limitTimeSec * 0.5f);
+		textExtraTimeCaption.text = AppManager.IsJP ? string.Format("{0}秒 延長！", extraSec) : string.Format("Extra {0}sec.", extraSec);
+		textNumOfChronos.text = GameData.Instance.NumOfChrono().ToString();
 	}
 
 	private void SetInitialValueShowDialog()
@@ -96,11 +95,11 @@ public class PauseOverClearDialog : MonoBehaviour
 		objResume.SetActive(true);
 		canvHelp.alpha = 0f;
 		canvHelp.gameObject.SetActive(true);
-		LeanTween.alphaCanvas(canvGp, 1f, 0.5f).setOnComplete((System.Action)delegate
+		LeanTween.alphaCanvas(canvGp, 1f, 0.5f).setOnComplete(() =>
 		{
 			isShown = true;
 			AppManager.Instance.ads.ShowAdsEnd();
-			LeanTween.alphaCanvas(canvGpButtons, 1f, 0.2f).setDelay(0.2f).setOnStart((System.Action)delegate
+			LeanTween.alphaCanvas(canvGpButtons, 1f, 0.2f).setDelay(0.2f).setOnStart(() =>
 			{
 				canvGpButtons.blocksRaycasts = true;
 			});
@@ -114,14 +113,14 @@ public class PauseOverClearDialog : MonoBehaviour
 		SetInitialValueShowDialog();
 		objOver.SetActive(true);
 		objExtraTime.SetActive(true);
-		LeanTween.alphaCanvas(canvGp, 1f, 0.3f).setOnComplete((System.Action)delegate
+		LeanTween.alphaCanvas(canvGp, 1f, 0.3f).setOnComplete(() =>
 		{
 			isShown = true;
 			AppManager.Instance.ads.ShowAdsEnd();
 			LeanTween.alphaCanvas(canvGpTimeIsUp, 1f, 1.3f).setDelay(0.1f);
 			// The 1.7 s delay lets the time-up caption (0.1 s delay plus 1.3 s fade) finish before
 			// the buttons appear.
-			LeanTween.alphaCanvas(canvGpButtons, 1f, 0.2f).setDelay(1.7f).setOnStart((System.Action)delegate
+			LeanTween.alphaCanvas(canvGpButtons, 1f, 0.2f).setDelay(1.7f).setOnStart(() =>
 			{
 				canvGpButtons.blocksRaycasts = true;
 				ShowAdsInterstitial();
@@ -137,7 +136,7 @@ public class PauseOverClearDialog : MonoBehaviour
 		objClear.SetActive(true);
 		objShare.SetActive(true);
 		rectClearTitle.gameObject.SetActive(false);
-		LeanTween.alphaCanvas(canvGp, 1f, 0.3f).setOnComplete((System.Action)delegate
+		LeanTween.alphaCanvas(canvGp, 1f, 0.3f).setOnComplete(() =>
 		{
 			isShown = true;
 			ShowClearTitle();
@@ -148,12 +147,12 @@ public class PauseOverClearDialog : MonoBehaviour
 	{
 		rectClearTitle.localScale = Vector3.zero;
 		rectClearTitle.gameObject.SetActive(true);
-		LeanTween.scale(rectClearTitle, Vector3.one, 1f).setEaseOutBack().setOnComplete((System.Action)delegate
+		LeanTween.scale(rectClearTitle, Vector3.one, 1f).setEaseOutBack().setOnComplete(() =>
 		{
 			AppManager.Instance.ads.ShowAdsEnd();
-			LeanTween.delayedCall(1.4f, (System.Action)delegate
+			LeanTween.delayedCall(1.4f, () =>
 			{
-				LeanTween.alphaCanvas(canvGpButtons, 1f, 0.2f).setOnStart((System.Action)delegate
+				LeanTween.alphaCanvas(canvGpButtons, 1f, 0.2f).setOnStart(() =>
 				{
 					canvGpButtons.blocksRaycasts = true;
 					// The new-level marker uses the flag from SetOnOffNewLevelAdded, so that flag
@@ -175,7 +174,7 @@ public class PauseOverClearDialog : MonoBehaviour
 			// Buttons stop taking touches at once, while the backdrop keeps blocking until it is
 			// deactivated.
 			canvGpButtons.blocksRaycasts = false;
-			LeanTween.alphaCanvas(canvGp, 0f, 0.6f).setOnComplete((System.Action)delegate
+			LeanTween.alphaCanvas(canvGp, 0f, 0.6f).setOnComplete(() =>
 			{
 				gameObject.SetActive(false);
 			});
@@ -196,7 +195,7 @@ public class PauseOverClearDialog : MonoBehaviour
 		{
 			// With at least one item, one is spent after a short delay and play resumes; nothing
 			// here hides the dialog.
-			LeanTween.delayedCall(0.01f, (System.Action)delegate
+			LeanTween.delayedCall(0.01f, () =>
 			{
 				GameData.Instance.UseChrono();
 				textNumOfChronos.text = GameData.Instance.NumOfChrono().ToString();

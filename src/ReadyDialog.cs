@@ -27,7 +27,7 @@ public class ReadyDialog : MonoBehaviour
 	private void Start()
 	{
 		// Help follows the prompt only while GameData has never recorded it as shown.
-		withHelp = ((GameData.Instance.helpShown == 0) ? 1 : 0);
+		withHelp = GameData.Instance.helpShown == 0 ? 1 : 0;
 		ShowDialog();
 	}
 
@@ -38,16 +38,16 @@ public class ReadyDialog : MonoBehaviour
 		gameObject.SetActive(true);
 		rectDialogBase.localScale = Vector3.zero;
 		LeanTween.alphaCanvas(canvGp, 1f, 0.3f);
-		LeanTween.scale(rectDialogBase, Vector3.one, 0.7f).setDelay(0.1f).setEaseOutBack().setOnComplete((System.Action)delegate
+		LeanTween.scale(rectDialogBase, Vector3.one, 0.7f).setDelay(0.1f).setEaseOutBack().setOnComplete(() =>
 		{
 			isShown = true;
 			// The auto-hide id is kept so that a manual hide can cancel it.
-			idAutoHide = LeanTween.delayedCall(3f, (System.Action)delegate
+			idAutoHide = LeanTween.delayedCall(3f, () =>
 			{
 				HideDialog();
 			}).id;
 		});
-		LeanTween.delayedCall(0.3f, (System.Action)delegate
+		LeanTween.delayedCall(0.3f, () =>
 		{
 			SoundManager.Instance.PlaySEStart();
 		});
@@ -63,18 +63,18 @@ public class ReadyDialog : MonoBehaviour
 			isShown = false;
 			if (withHelp == 1)
 			{
-				LeanTween.scale(rectDialogBase, Vector3.zero, 0.5f).setEaseInBack().setOnComplete((System.Action)delegate
+				LeanTween.scale(rectDialogBase, Vector3.zero, 0.5f).setEaseInBack().setOnComplete(() =>
 				{
 					canvHelp.alpha = 0f;
 					canvHelp.gameObject.SetActive(true);
-					LeanTween.alphaCanvas(canvHelp, 1f, 0.2f).setOnComplete((System.Action)delegate
+					LeanTween.alphaCanvas(canvHelp, 1f, 0.2f).setOnComplete(() =>
 					{
 						isShown = true;
 						withHelp = 2;
 						// Help is recorded as shown only once it is fully visible. Its own 10 s
 						// auto-hide then leads to state 2.
 						GameData.Instance.SetHelpShown();
-						idAutoHide = LeanTween.delayedCall(10f, (System.Action)delegate
+						idAutoHide = LeanTween.delayedCall(10f, () =>
 						{
 							HideDialog();
 						}).id;
@@ -83,7 +83,7 @@ public class ReadyDialog : MonoBehaviour
 			}
 			else if (withHelp == 2)
 			{
-				LeanTween.alphaCanvas(canvGp, 0f, 0.4f).setOnComplete((System.Action)delegate
+				LeanTween.alphaCanvas(canvGp, 0f, 0.4f).setOnComplete(() =>
 				{
 					gameObject.SetActive(false);
 					gameCtrl.StartGame();
@@ -91,7 +91,7 @@ public class ReadyDialog : MonoBehaviour
 			}
 			else if (withHelp == 3)
 			{
-				LeanTween.alphaCanvas(canvGp, 0f, 0.4f).setOnComplete((System.Action)delegate
+				LeanTween.alphaCanvas(canvGp, 0f, 0.4f).setOnComplete(() =>
 				{
 					gameObject.SetActive(false);
 				});
@@ -99,7 +99,7 @@ public class ReadyDialog : MonoBehaviour
 			else
 			{
 				LeanTween.scale(rectDialogBase, Vector3.zero, 0.5f).setEaseInBack();
-				LeanTween.alphaCanvas(canvGp, 0f, 0.3f).setDelay(0.4f).setOnComplete((System.Action)delegate
+				LeanTween.alphaCanvas(canvGp, 0f, 0.3f).setDelay(0.4f).setOnComplete(() =>
 				{
 					gameObject.SetActive(false);
 					gameCtrl.StartGame();
@@ -115,7 +115,7 @@ public class ReadyDialog : MonoBehaviour
 		rectDialogBase.localScale = Vector3.zero;
 		canvHelp.alpha = 1f;
 		canvHelp.gameObject.SetActive(true);
-		LeanTween.alphaCanvas(canvGp, 1f, 0.3f).setOnComplete((System.Action)delegate
+		LeanTween.alphaCanvas(canvGp, 1f, 0.3f).setOnComplete(() =>
 		{
 			isShown = true;
 			// In state 3, closing only hides the dialog and does not start the game.

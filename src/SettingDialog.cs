@@ -28,7 +28,7 @@ public class SettingDialog : MonoBehaviour
 		ShowOrHideSeriesButton();
 		rectDialogBase.localScale = Vector3.zero;
 		LeanTween.alphaCanvas(canvGp, 1f, 0.3f);
-		LeanTween.scale(rectDialogBase, Vector3.one, 0.7f).setDelay(0.1f).setEaseOutBack().setOnComplete((System.Action)delegate
+		LeanTween.scale(rectDialogBase, Vector3.one, 0.7f).setDelay(0.1f).setEaseOutBack().setOnComplete(() =>
 		{
 			isShown = true;
 		});
@@ -42,7 +42,7 @@ public class SettingDialog : MonoBehaviour
 			isShown = false;
 			// The fade waits 0.4 s so that most of the 0.5 s shrink is visible first.
 			LeanTween.scale(rectDialogBase, Vector3.zero, 0.5f).setEaseInBack();
-			LeanTween.alphaCanvas(canvGp, 0f, 0.3f).setDelay(0.4f).setOnComplete((System.Action)delegate
+			LeanTween.alphaCanvas(canvGp, 0f, 0.3f).setDelay(0.4f).setOnComplete(() =>
 			{
 				gameObject.SetActive(false);
 			});
@@ -66,9 +66,9 @@ public class SettingDialog : MonoBehaviour
 		else
 		{
 			rectButtonSeries.gameObject.SetActive(true);
-			Vector2 anchoredPosition2 = rectButtonReset.anchoredPosition;
-			anchoredPosition2.y = -50f;
-			rectButtonReset.anchoredPosition = anchoredPosition2;
+			Vector2 anchoredPosition = rectButtonReset.anchoredPosition;
+			anchoredPosition.y = -50f;
+			rectButtonReset.anchoredPosition = anchoredPosition;
 		}
 	}
 
