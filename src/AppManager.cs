@@ -410,15 +410,15 @@ public class AppManager : MonoBehaviour
 
         JSONObject jsonResult = JSONObject.Parse(wwwtext);
         int iErrorCode = (int)jsonResult.GetNumber("errcd");
-        int statusCode1 = (int)jsonResult.GetNumber("statuscd");
-        int statusCode2 = (int)jsonResult.GetNumber("retcode");
+        int statusCode = (int)jsonResult.GetNumber("statuscd");
+        int retCode = (int)jsonResult.GetNumber("retcode");
         string tranID = jsonResult.GetString("tranid");
-        Debug.Log("errcd:" + iErrorCode + " statuscd:" + statusCode1 + " retcode:" + statusCode2 + " tranid:" + tranID);
+        Debug.Log("errcd:" + iErrorCode + " statuscd:" + statusCode + " retcode:" + retCode + " tranid:" + tranID);
 
         if (iErrorCode == 0)
         {
             // 正規購入と、取引晩と購入を試みた日付がローカルと一致しない場合
-            if (statusCode2 == 1 || statusCode2 == 2)
+            if (retCode == 1 || retCode == 2)
             {
                 int num = GameData.Instance.NumberOfItemsInProductByTranID(tranID);
                 string sPID = GameData.Instance.ProductIDByTranID(tranID);
@@ -469,7 +469,7 @@ public class AppManager : MonoBehaviour
                 }
             }
             // ネットワーク障害
-            else if (statusCode2 == 4)
+            else if (retCode == 4)
             {
                 string sServerError = IsJP ? "接続に失敗しました" : "server error (The receipt server is not currently available)";
                 Debug.Log(sServerError);

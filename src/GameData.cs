@@ -164,11 +164,11 @@ public class GameData : MonoBehaviour
         string[] arrays = str.Split(new char[] { '|' });
         for (int i = 0; i < arrays.Length; i++)
         {
-            string[] arrays2 = arrays[i].Split(new char[] { ',' });
-            if (arrays2.Length == 4)
+            string[] fields = arrays[i].Split(new char[] { ',' });
+            if (fields.Length == 4)
             {
                 // TranIDがkeyStringになる
-                receiptData.Add(arrays2[0], arrays[i]);
+                receiptData.Add(fields[0], arrays[i]);
             }
         }
     }
@@ -313,8 +313,7 @@ public class GameData : MonoBehaviour
             foundItemStrList.Add(str);
             if (0 < str.Length)
             {
-                string[] temp = str.Split(new char[] { ',' });
-                hashFoundItems.UnionWith(temp);
+                hashFoundItems.UnionWith(str.Split(new char[] { ',' }));
             }
         }
     }

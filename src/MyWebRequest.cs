@@ -35,9 +35,9 @@ public class MyWebRequest : MonoBehaviour {
 		byte[] buf = Encoding.UTF8.GetBytes (sb.ToString ());
 
 
-		MD5CryptoServiceProvider uut = new MD5CryptoServiceProvider();
-		byte[] retVal = uut.ComputeHash(buf);
-		uut.Clear();
+		MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+		byte[] retVal = md5.ComputeHash(buf);
+		md5.Clear();
 
 		string hashResult = BitConverter.ToString(retVal).ToLower().Replace("-", string.Empty);
 
@@ -47,12 +47,7 @@ public class MyWebRequest : MonoBehaviour {
 	}
 	private ParamsKeyAndValue GetRandomParam()
 	{
-		var guid = System.Guid.NewGuid();
-		string strRand = guid.ToString ();
-
-		ParamsKeyAndValue pkv = new ParamsKeyAndValue("rand", strRand);
-
-		return pkv;
+		return new ParamsKeyAndValue("rand", System.Guid.NewGuid().ToString ());
 	}
 
 	private IEnumerator RequestToWebServer(string url, List<ParamsKeyAndValue> listParams,Action<string> callback)

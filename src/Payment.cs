@@ -208,17 +208,17 @@ public class Payment
 				SA.Common.Pattern.Singleton<SA.IOSNative.StoreKit.PaymentManager>.Instance.GetProductById (productID);
 			return product != null ? product.DisplayName : string.Empty;
 		case RuntimePlatform.Android:
-			GoogleProductTemplate temp = AndroidInAppPurchaseManager.Client.Inventory.GetProductDetails (productID);
+			GoogleProductTemplate productDetails = AndroidInAppPurchaseManager.Client.Inventory.GetProductDetails (productID);
 			if (AndroidInAppPurchaseManager.Client.Inventory.IsProductPurchased (productID)) {
 				ConsumeForAndroid (productID);
 			}
 
-			string tempName = temp != null ? temp.Title : " ";
-			string name = tempName;
-			Debug.Log ("ProductNameByID:" + tempName);
-			int destPos = tempName.IndexOf ("(");
+			string title = productDetails != null ? productDetails.Title : " ";
+			string name = title;
+			Debug.Log ("ProductNameByID:" + title);
+			int destPos = title.IndexOf ("(");
 			if (destPos > 0) {
-				name = tempName.Substring (0, destPos);
+				name = title.Substring (0, destPos);
 			}
 			return name;
 		default:
@@ -237,8 +237,8 @@ public class Payment
 				SA.Common.Pattern.Singleton<SA.IOSNative.StoreKit.PaymentManager>.Instance.GetProductById (productID);
 			return product != null ? product.LocalizedPrice : string.Empty;
 		case RuntimePlatform.Android:
-			GoogleProductTemplate temp = AndroidInAppPurchaseManager.Client.Inventory.GetProductDetails (productID);
-			return temp != null ? temp.LocalizedPrice : string.Empty;
+			GoogleProductTemplate productDetails = AndroidInAppPurchaseManager.Client.Inventory.GetProductDetails (productID);
+			return productDetails != null ? productDetails.LocalizedPrice : string.Empty;
 		default:
 			return string.Empty;
 		}
@@ -262,10 +262,10 @@ public class Payment
 			 }
 			break;
 		case RuntimePlatform.Android:
-			GoogleProductTemplate temp = AndroidInAppPurchaseManager.Client.Inventory.GetProductDetails (productID);
-			if (temp != null) {
-				index = temp.Description.IndexOf(" ");
-			 	sentence = temp.Description;
+			GoogleProductTemplate productDetails = AndroidInAppPurchaseManager.Client.Inventory.GetProductDetails (productID);
+			if (productDetails != null) {
+				index = productDetails.Description.IndexOf(" ");
+			 	sentence = productDetails.Description;
 			 }
 			break;
 		}

@@ -105,15 +105,14 @@ public class ShopDialogController : MonoBehaviour {
 	}
 
 	void EnableButtonItems(bool isOn) {
-		foreach(AnimatedButton am in btnItems) {
-			am.interactable = isOn;
+		foreach(AnimatedButton btn in btnItems) {
+			btn.interactable = isOn;
 		}
 
 		SetAdsFreeButton();
 
 		// Disabled content is dimmed to 65% alpha rather than hidden.
-		float a = isOn ? 1f : 0.65f;
-		canvGpContent.alpha = a;
+		canvGpContent.alpha = isOn ? 1f : 0.65f;
 
 	}
 

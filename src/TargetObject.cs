@@ -55,7 +55,7 @@ public class TargetObject : MonoBehaviour {
 	void StartCorrectAnimation() {
 		
 		// The destination is read once, before the scale pulse starts.
-		Vector3 positionMoveTo = tgtObjCtrl.GetPositionMoveTOnCoCorrect();
+		Vector3 positionMoveTo = tgtObjCtrl.GetPositionMoveToOnCorrect();
 		spriteRenderer.sortingOrder = sortingOrderFront;
 
 

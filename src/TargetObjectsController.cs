@@ -19,7 +19,7 @@ public class TargetObjectsController : MonoBehaviour {
 
   [Space(20)]
   [SerializeField] RectTransform rectMoveTOnCoCorrect;
-  Vector3 positionMoveTOnCoCorrect;
+  Vector3 positionMoveToOnCorrect;
 
   GameData gd;
   int counterHits;
@@ -44,13 +44,13 @@ public class TargetObjectsController : MonoBehaviour {
 
   void DecideTargetObjectButtons() {
     var targetRandomSelectors = GetComponentsInChildren<TargetObjectRandomSelector>();
-    var answers = new int[targetRandomSelectors.Length];
-    GetRandomAnswersEach(GameData.Instance.numberOfAnswers, answers);
-    GameData.ShuffleArray(answers);
+    var answersEach = new int[targetRandomSelectors.Length];
+    GetRandomAnswersEach(GameData.Instance.numberOfAnswers, answersEach);
+    GameData.ShuffleArray(answersEach);
     var counter = 0;
     foreach (var each in targetRandomSelectors) {
-      Debug.Log(counter + ": answers:" + answers[counter]);
-      each.SelectAtRandom(this, answers[counter]);
+      Debug.Log(counter + ": answers:" + answersEach[counter]);
+      each.SelectAtRandom(this, answersEach[counter]);
       counter++;
     }
   }
@@ -130,16 +130,16 @@ public class TargetObjectsController : MonoBehaviour {
     this.textFoundItems.gameObject.SetActive(true);
   }
 
-  public Vector3 GetPositionMoveTOnCoCorrect() {
+  public Vector3 GetPositionMoveToOnCorrect() {
     // Vector3.zero means "not yet computed". The position is computed once and then reused.
-    if (positionMoveTOnCoCorrect == Vector3.zero) {
+    if (positionMoveToOnCorrect == Vector3.zero) {
       var screenPos = RectTransformUtility.WorldToScreenPoint(cameraUI, rectMoveTOnCoCorrect.position);
 
       // screenPosのx, yをTextに正確に合わせられればいいので、z軸はScreenToWorldPointメソッドで渡すVector3のz成分はCanvasが置いてあるz軸0を指定。
-      positionMoveTOnCoCorrect = cameraUI.ScreenToWorldPoint(screenPos);
-      Debug.Log("positionMoveTOnCoCorrect:" + positionMoveTOnCoCorrect.ToString());
+      positionMoveToOnCorrect = cameraUI.ScreenToWorldPoint(screenPos);
+      Debug.Log("positionMoveToOnCorrect:" + positionMoveToOnCorrect.ToString());
     }
-    return positionMoveTOnCoCorrect;
+    return positionMoveToOnCorrect;
   }
 
   public void OnClickHint() {
