@@ -69,7 +69,7 @@ public class TitleController : MonoBehaviour {
     GameData.Instance.numberOfAnswers = 100;
     AppManager.Instance.HideWebView();
     // A difficulty that matches no branch does not change the scene.
-    if ((int)GameData.Instance.currentDifficulty == 0) {
+    if (GameData.Instance.currentDifficulty == GameData.Difficulty.Normal) {
       AppManager.Instance.MoveScene("GameNormal");
     } else if (GameData.Instance.currentDifficulty == GameData.Difficulty.Hard) {
       AppManager.Instance.MoveScene("GameHard");

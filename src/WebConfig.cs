@@ -43,7 +43,7 @@ public class WebConfig : MonoBehaviour {
 		myAdTitleHeaderURL = string.Empty;
 		insteRateEnd = 0;
 		string filePlatFlag = Application.platform == RuntimePlatform.Android? "A":string.Empty;
-		configURL = "https://config.example/adorder/" + SKU + filePlatFlag + ".txt";
+		configURL = URLBase + SKU + filePlatFlag + ".txt";
 	}
 
 	public IEnumerator ConnectConfigFile(System.Action callback) {
