@@ -3,11 +3,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The game scenes, one test a job (9 to 17).</summary>
+/// <summary>The game scenes: ready and help, finding, misclicks, areas, hints, pause, time-up and rewards.</summary>
 public class GameTests : GameTest
 {
 	[Fact]
-	public void Job9_ReadyThenHelpTheFirstTimeThenTheTimerRuns()
+	public void ReadyThenHelpTheFirstTimeThenTheTimerRuns()
 	{
 		Tap("Title/Start");
 		Wait(2f);
@@ -27,7 +27,7 @@ public class GameTests : GameTest
 	}
 
 	[Fact]
-	public void Job10_FoundTargetsCountAndTheLastClearsSavesAndShares()
+	public void FoundTargetsCountAndTheLastClearsSavesAndShares()
 	{
 		StartGame();
 		TargetObject first = Targets()[0];
@@ -52,13 +52,13 @@ public class GameTests : GameTest
 		Assert.Equal(100, GameData.Instance.hashFoundItems.Count);
 		Assert.Contains(GameData.Instance.hashFoundItems, n => int.Parse(n.Substring(0, 4)) > 200);
 		Assert.Contains(name, PlayerPrefs.GetString("KeyFoundItems0"));
-		// Job 17: the share button of the clear dialog.
+		// The share button of the clear dialog.
 		Tap(Dialog + "Buttons/Share");
 		Assert.Contains("[share] Can you find them all?https://example.com/share/en/", output.ToString());
 	}
 
 	[Fact]
-	public void Job11_ThreeQuickMisclicksTakeTenSecondsAndShowTheMark()
+	public void ThreeQuickMisclicksTakeTenSecondsAndShowTheMark()
 	{
 		StartGame();
 		Assert.Equal(0f, PenaltyOf(() => { Misclick(); Misclick(); }), 2);
@@ -69,7 +69,7 @@ public class GameTests : GameTest
 	}
 
 	[Fact]
-	public void Job12_AreaThumbShowsItsAreaColoursItsThumbAndTakesTheTouches()
+	public void AreaThumbShowsItsAreaColoursItsThumbAndTakesTheTouches()
 	{
 		StartGame();
 		Tap("Game/AreaThumb1");
@@ -88,7 +88,7 @@ public class GameTests : GameTest
 	}
 
 	[Fact]
-	public void Job13_HintSpendsOneAndMarksATargetAndWithoutHintsPausesAndOpensTheShop()
+	public void HintSpendsOneAndMarksATargetAndWithoutHintsPausesAndOpensTheShop()
 	{
 		GameData.Instance.AddHint(1);
 		StartGame();
@@ -111,7 +111,7 @@ public class GameTests : GameTest
 	}
 
 	[Fact]
-	public void Job14_PauseResumeHelpRetryAndExit()
+	public void PauseResumeHelpRetryAndExit()
 	{
 		StartGame();
 		Tap("Game/Pause");
@@ -149,7 +149,7 @@ public class GameTests : GameTest
 	}
 
 	[Fact]
-	public void Job15_TimeUpOffersExtraTimeFromTheShopTheRewardMovieAndChronoItems()
+	public void TimeUpOffersExtraTimeFromTheShopTheRewardMovieAndChronoItems()
 	{
 		StartGame(10);
 		Wait(10f);
@@ -179,7 +179,7 @@ public class GameTests : GameTest
 	}
 
 	[Fact]
-	public void Job16_GameAndEndBannersAndTheOfferedHintRewardMovieAddsAHint()
+	public void GameAndEndBannersAndTheOfferedHintRewardMovieAddsAHint()
 	{
 		UnityEngine.Random.InitState(1);
 		StartGame();

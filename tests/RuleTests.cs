@@ -7,7 +7,7 @@ using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the jobs rest on: saved data, the answer split, the request hash, the config, item counts, ads, the timer.</summary>
+/// <summary>The rules the game rests on: saved data, the answer split, the request hash, the config, item counts, ads, the timer.</summary>
 public class RuleTests : GameTest
 {
 	const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;

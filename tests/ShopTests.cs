@@ -11,14 +11,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The shop (job 3) on both platforms, paid purchases and their verification, and the shop's error paths.</summary>
+/// <summary>The shop on both platforms, paid purchases and their verification, and the shop's error paths.</summary>
 public class ShopTests : GameTest
 {
 	const string Completed = "Your purchase has been completed.";
 	static string payingServer;
 
 	[Theory, InlineData("IPhonePlayer"), InlineData("Android")]
-	public void Job3_ShopListsProductsBuysUnpaidRestoresLinksAndCloses(string platform)
+	public void ShopListsProductsBuysUnpaidRestoresLinksAndCloses(string platform)
 	{
 		Launch(platform);
 		Tap("Title/Shop");
@@ -78,7 +78,7 @@ public class ShopTests : GameTest
 		Assert.Equal(platform == "Android", output.ToString().Contains("[store] consume hdnapple.hint.m"));
 	}
 
-	/// <summary>Issue 8: the hint button sets only the hint callback before it opens the shop.</summary>
+	/// <summary>The hint button sets only the hint callback before it opens the shop.</summary>
 	[Fact]
 	public void AdsFreeBoughtFromTheHintButtonInAGameCompletesWithoutError()
 	{

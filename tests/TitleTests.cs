@@ -4,11 +4,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The Title scene, one test a job (1 to 8), and the launch without a server.</summary>
+/// <summary>The Title scene: launch, difficulty, collection, reset, settings, messages and Japanese, and the launch without a server.</summary>
 public class TitleTests : GameTest
 {
 	[Fact]
-	public void Job1_LaunchSavesPlayCountGetsUserIdAndShowsTitleAdsButNotWhenAdsFree()
+	public void LaunchSavesPlayCountGetsUserIdAndShowsTitleAdsButNotWhenAdsFree()
 	{
 		Assert.Equal(1, GameData.Instance.playCnt);
 		Assert.Matches("^[0-9]+$", GameData.Instance.userID);
@@ -28,7 +28,7 @@ public class TitleTests : GameTest
 	}
 
 	[Fact]
-	public void Job2_DifficultyOnlyOnceNormalIsClearedAndStartLoadsItsScene()
+	public void DifficultyOnlyOnceNormalIsClearedAndStartLoadsItsScene()
 	{
 		Assert.False(Active("Title/Difficulty"));
 		PlayerPrefs.SetInt("KeyClearDifficulty", 0);
@@ -45,7 +45,7 @@ public class TitleTests : GameTest
 	}
 
 	[Fact]
-	public void Job4_CollectionShowsFoundItemsByNumberAndByType()
+	public void CollectionShowsFoundItemsByNumberAndByType()
 	{
 		PlayerPrefs.SetString("KeyFoundItems0", "0001-a,0002-b,0028-b");
 		Launch();
@@ -71,7 +71,7 @@ public class TitleTests : GameTest
 	}
 
 	[Fact]
-	public void Job5_ResetProgressAsksAndOnlyOkResets()
+	public void ResetProgressAsksAndOnlyOkResets()
 	{
 		PlayerPrefs.SetInt("KeyClearDifficulty", 0);
 		PlayerPrefs.SetString("KeyFoundItems0", "0001-a");
@@ -98,7 +98,7 @@ public class TitleTests : GameTest
 	}
 
 	[Fact]
-	public void Job6_SettingsSaveTheSEVolumeAndOpenTheSeriesLink()
+	public void SettingsSaveTheSEVolumeAndOpenTheSeriesLink()
 	{
 		const string se = "Title/SettingDialog/Base/SE/";
 		Tap("Title/Settings");
@@ -116,7 +116,7 @@ public class TitleTests : GameTest
 	}
 
 	[Fact]
-	public void Job7_CommonMessageShowsAndOkHidesIt()
+	public void CommonMessageShowsAndOkHidesIt()
 	{
 		Tap("Title/TestMessage");
 		Wait(0.5f);
@@ -127,7 +127,7 @@ public class TitleTests : GameTest
 	}
 
 	[Fact]
-	public void Job8_JapaneseSwitchesTextsImagesObjectsAndConfigKeys()
+	public void JapaneseSwitchesTextsImagesObjectsAndConfigKeys()
 	{
 		output.GetStringBuilder().Clear();
 		Launch(language: "Japanese");
